@@ -13,6 +13,12 @@
 #define NO_ENCODER 1
 #define NO_CARD 2
 
+static FILE *open_card(const char *mode)
+{
+    const char *path = getenv("CLOCK_CARD");
+    return path ? fopen(path, mode) : NULL;
+}
+
 short dv_connect(short beep)
 {
     return getenv("CLOCK_CARD") ? 0 : NO_ENCODER;
@@ -28,8 +34,7 @@ short dv_read_card(const char *auth, char *cardno, char *building, char *room, c
     char *fields[] = { cardno, building, room, commdoors, arrival, departure };
     const size_t sizes[] = { 6, 2, 4, 2, 19, 19 };
     char line[256];
-    const char *path = getenv("CLOCK_CARD");
-    FILE *card = path ? fopen(path, "r") : NULL;
+    FILE *card = open_card("r");
 
     if (!card)
         return NO_CARD;
@@ -46,8 +51,7 @@ short dv_read_card(const char *auth, char *cardno, char *building, char *room, c
 short dv_write_card(const char *auth, const char *building, const char *room, const char *commdoors, const char *arrival, const char *departure)
 {
     char cardno[256] = "";
-    const char *path = getenv("CLOCK_CARD");
-    FILE *card = path ? fopen(path, "r") : NULL;
+    FILE *card = open_card("r");
 
     if (!card)
         return NO_CARD;
@@ -56,7 +60,7 @@ short dv_write_card(const char *auth, const char *building, const char *room, co
     fclose(card);
     cardno[strcspn(cardno, "\r\n")] = '\0';
 
-    if (!(card = fopen(path, "w")))
+    if (!(card = open_card("w")))
         return NO_CARD;
 
     fprintf(card, "%s\n%s\n%s\n%s\n%s\n%s\n", cardno, building, room, commdoors, arrival, departure);

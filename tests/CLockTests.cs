@@ -68,6 +68,7 @@ namespace Lorraro.Pos.Tests
             Service.Run("CLock", Server =>
             {
                 Assert.False(Server.Read(new EzAccess { Auth = "A" }).Result);
+                Assert.False(Server.Write(new EzAccess { Auth = "A" }).Result);
 
                 Environment.SetEnvironmentVariable("CLOCK_CARD", null);
                 Assert.False(Server.Read(new EzAccess { Auth = "A" }).Result);

@@ -61,10 +61,11 @@ namespace Lorraro.Pos.Server.Server
             {
                 return _EzPosServer.Read(Access);
             }
-            catch (Exception)
+            catch (Exception Ex)
             {
                 // Any escaping exception becomes a null response, not a fault, so clients must
                 // handle null as well as Result = false.
+                _log.Error(string.Format("Attempt to read from CLock failed with error {0}", Ex.ToString()));
                 return null;
             }
         }

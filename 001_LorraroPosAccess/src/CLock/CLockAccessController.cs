@@ -149,6 +149,7 @@ namespace Lorraro.Pos.Access.CLock
             catch (Exception e)
             {
                 _log.Error($"Attempt to write to CLock failed with error {e.ToString()}");
+                throw;
             }
         }
 

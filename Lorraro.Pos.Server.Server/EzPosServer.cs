@@ -71,13 +71,13 @@ namespace Lorraro.Pos.Server.Server
                     if (!Connect()) return new EzAccessResponse() { Result = false };
 
 
-                    string Auth = _AccessController.Read(Access.Auth);
+                    string CardNo = _AccessController.Read(Access.Auth);
 
                     _log.Debug("Read successfull");
 
                     Disconnect();
 
-                    return new EzAccessResponse() { Result = true, CardNo = Auth };
+                    return new EzAccessResponse() { Result = true, CardNo = CardNo };
                 }
                 catch (Exception Ex)
                 {
